@@ -1,0 +1,4 @@
+namespace Melrinix.X.Schreiber.Abstractions;
+
+public interface IGetRawEventsQuery
+{}

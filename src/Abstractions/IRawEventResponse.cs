@@ -1,0 +1,6 @@
+namespace Melrinix.X.Schreiber.Abstractions;
+
+public interface IRawEventResponse : IRawEvent
+{
+    long Id {get; }
+}
