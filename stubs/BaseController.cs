@@ -31,19 +31,21 @@ public abstract class BaseController : ControllerBase
 
     /// <summary>Gives the task the user's business ids and whether the user is an admin.</summary>
     protected Task<ActionResult> PerformAsync(Func<IEnumerable<Guid>, bool, Task<ActionResult>> task) =>
-        PerformAsync(async () => HttpContext.Items["User"] is UserModel user ? await task(user.Businesses.Select(business => business.Id), user.IsAdmin) : Unauthorized(new { Message = "Unauthorized" }));
+        PerformWithUserAsync(user => task(user.Businesses.Select(business => business.Id), user.IsAdmin));
 
     protected Task<ActionResult> PerformAsync(Func<UserModel, Guid, Task<ActionResult>> task) =>
         PerformAsync((user, businessId, role) => task(user, businessId));
 
     /// <summary>Gives the task the user, the current business (the BusinessId header) and the user's role in it.</summary>
     protected Task<ActionResult> PerformAsync(Func<UserModel, Guid, string, Task<ActionResult>> task) =>
-        PerformAsync(async () =>
+        PerformWithUserAsync(async user =>
         {
-            if (HttpContext.Items["User"] is not UserModel user)
-                return Unauthorized(new { Message = "Unauthorized" });
             if (!Guid.TryParse(Request.Headers["BusinessId"], out var businessId) || user.Businesses.FirstOrDefault(business => business.Id == businessId)?.Role is not { } role)
                 return StatusCode(StatusCodes.Status403Forbidden, new { Message = "Forbidden" });
             return await task(user, businessId, role);
         });
+
+    /// <summary>Gives the task the request's user, or answers 401 when there is none.</summary>
+    Task<ActionResult> PerformWithUserAsync(Func<UserModel, Task<ActionResult>> task) =>
+        PerformAsync(async () => HttpContext.Items["User"] is UserModel user ? await task(user) : Unauthorized(new { Message = "Unauthorized" }));
 }
