@@ -40,6 +40,10 @@ public abstract class RawEventController : BaseController
         return (ActionResult<RawEventResponse[]>)await PerformAsync(async () =>
         {
             var streams = await RawEventService.GetAsync(getRawEventsQuery);
+            // A service that passed ServiceAuthorize has no user; a user who is not an admin reads only one of the user's businesses.
+            if (HttpContext.Items["User"] is not null)
+                return await PerformAsync((businessIds, isAdmin) => Task.FromResult<ActionResult>(isAdmin || getRawEventsQuery.BusinessId is { } businessId && businessIds.Contains(businessId) ? Ok(streams)
+                    : throw new BadHttpRequestException("You are not authorized to read events of this business.", StatusCodes.Status403Forbidden)));
             return Ok(streams);
         });
 
@@ -52,6 +56,9 @@ public abstract class RawEventController : BaseController
             var rawEvent = await RawEventService.GetAsync(id);
             if (rawEvent == null)
                 return NotFound();
+            if (HttpContext.Items["User"] is not null)
+                return await PerformAsync((businessIds, isAdmin) => Task.FromResult<ActionResult>(isAdmin || businessIds.Contains(rawEvent.BusinessId) ? Ok(rawEvent)
+                    : throw new BadHttpRequestException("You are not authorized to read events of this business.", StatusCodes.Status403Forbidden)));
             return Ok(rawEvent);
         });
     }
