@@ -40,11 +40,7 @@ public abstract class RawEventController : BaseController
         return (ActionResult<RawEventResponse[]>)await PerformAsync(async () =>
         {
             var streams = await RawEventService.GetAsync(getRawEventsQuery);
-            // A service that passed ServiceAuthorize has no user; a user who is not an admin reads only one of the user's businesses.
-            if (HttpContext.Items["User"] is not null)
-                return await PerformAsync((businessIds, isAdmin) => Task.FromResult<ActionResult>(isAdmin || getRawEventsQuery.BusinessId is { } businessId && businessIds.Contains(businessId) ? Ok(streams)
-                    : throw new BadHttpRequestException("You are not authorized to read events of this business.", StatusCodes.Status403Forbidden)));
-            return Ok(streams);
+            return await AuthorizeReadAsync(getRawEventsQuery.BusinessId, Ok(streams));
         });
 
     }
@@ -56,11 +52,20 @@ public abstract class RawEventController : BaseController
             var rawEvent = await RawEventService.GetAsync(id);
             if (rawEvent == null)
                 return NotFound();
-            if (HttpContext.Items["User"] is not null)
-                return await PerformAsync((businessIds, isAdmin) => Task.FromResult<ActionResult>(isAdmin || businessIds.Contains(rawEvent.BusinessId) ? Ok(rawEvent)
-                    : throw new BadHttpRequestException("You are not authorized to read events of this business.", StatusCodes.Status403Forbidden)));
-            return Ok(rawEvent);
+            return await AuthorizeReadAsync(rawEvent.BusinessId, Ok(rawEvent));
         });
+    }
+
+    /// <summary>
+    /// Answers with the result, unless a signed-in user who is not an admin reads a business that is not the user's.
+    /// A service that passed ServiceAuthorize has no user and reads every business.
+    /// </summary>
+    private Task<ActionResult> AuthorizeReadAsync(Guid? businessId, ActionResult result)
+    {
+        if (HttpContext.Items["User"] is null)
+            return Task.FromResult(result);
+        return PerformAsync((businessIds, isAdmin) => Task.FromResult(isAdmin || businessId is { } id && businessIds.Contains(id) ? result
+            : throw new BadHttpRequestException("You are not authorized to read events of this business.", StatusCodes.Status403Forbidden)));
     }
 
     protected virtual async Task<ActionResult> PerformAsync<TRequest>(TRequest request, string eventType, Guid? streamId, Func<IRawEvent, Task<ActionResult>> task)
