@@ -21,7 +21,7 @@ public abstract class RawEventController : BaseController
 
     protected virtual async Task<ActionResult<RawEventResponse>> AddAsync([FromBody] AddRawEventRequest addRawEventRequest)
     {
-        return (ActionResult<RawEventResponse>)await PerformAsync(async (businessIds, isAdmin) =>
+        return await PerformAsync(async (businessIds, isAdmin) =>
         {
             if (!isAdmin && !businessIds.Contains(addRawEventRequest.BusinessId))
                 throw new BadHttpRequestException("You are not authorized to add events for this business.", StatusCodes.Status403Forbidden);
@@ -37,7 +37,7 @@ public abstract class RawEventController : BaseController
 
     protected virtual async Task<ActionResult<RawEventResponse[]>> GetManyAsync([FromQuery] GetRawEventsQuery getRawEventsQuery)
     {
-        return (ActionResult<RawEventResponse[]>)await PerformAsync(async () =>
+        return await PerformAsync(async () =>
         {
             var streams = await RawEventService.GetAsync(getRawEventsQuery);
             return await AuthorizeReadAsync(getRawEventsQuery.BusinessId, Ok(streams));
@@ -47,7 +47,7 @@ public abstract class RawEventController : BaseController
 
     protected virtual async Task<ActionResult<RawEventResponse>> GetOneAsync([FromRoute] long id)
     {
-        return (ActionResult<RawEventResponse>)await PerformAsync(async() =>
+        return await PerformAsync(async() =>
         {
             var rawEvent = await RawEventService.GetAsync(id);
             if (rawEvent == null)
