@@ -39,8 +39,8 @@ public abstract class RawEventController : BaseController
     {
         return await PerformAsync(async () =>
         {
-            var streams = await RawEventService.GetAsync(getRawEventsQuery);
-            return await AuthorizeReadAsync(getRawEventsQuery.BusinessId, Ok(streams));
+            var rawEvents = await RawEventService.GetAsync(getRawEventsQuery);
+            return await AuthorizeReadAsync(getRawEventsQuery.BusinessId, Ok(rawEvents));
         });
 
     }
