@@ -29,7 +29,7 @@ public class AddRawEventRequest: AddRequest<RawEvent>, IAddRawEventRequest
             Type=this.Type,
             BusinessId=this.BusinessId,
             StreamId=(this.StreamId.HasValue)?this.StreamId.Value:Guid.NewGuid(),
-            Data=(this.Data is not null)?System.Text.Json.JsonDocument.Parse(System.Text.Json.JsonSerializer.Serialize(this.Data)):null,
+            Data=(this.Data is not null)?JsonDocument.Parse(JsonSerializer.Serialize(this.Data)):null,
             UserId=this.UserId,
             CreatedAt=DateTimeOffset.UtcNow
         };

@@ -1,6 +1,5 @@
 using Melrinix.X.Common.Infrastructure.EFCoreAdapter.Dtos.Queries;
 using Melrinix.X.Schreiber.Abstractions;
-using System.Reflection;
 using Melrinix.X.Schreiber.EFCore.Entities;
 
 namespace Melrinix.X.Schreiber.EFCore.DTOs;
