@@ -37,11 +37,11 @@ public abstract class RawEventController : BaseController
 
     protected virtual async Task<ActionResult<RawEventResponse[]>> GetManyAsync([FromQuery] GetRawEventsQuery getRawEventsQuery)
     {
-        return await PerformAsync(async () =>
+        return await PerformAsync(() => AuthorizeReadAsync(getRawEventsQuery.BusinessId, async () =>
         {
             var rawEvents = await RawEventService.GetAsync(getRawEventsQuery);
-            return await AuthorizeReadAsync(getRawEventsQuery.BusinessId, Ok(rawEvents));
-        });
+            return Ok(rawEvents);
+        }));
 
     }
 
@@ -52,20 +52,20 @@ public abstract class RawEventController : BaseController
             var rawEvent = await RawEventService.GetAsync(id);
             if (rawEvent == null)
                 return NotFound();
-            return await AuthorizeReadAsync(rawEvent.BusinessId, Ok(rawEvent));
+            return await AuthorizeReadAsync(rawEvent.BusinessId, () => Task.FromResult<ActionResult>(Ok(rawEvent)));
         });
     }
 
     /// <summary>
-    /// Answers with the result, unless a signed-in user who is not an admin reads a business that is not the user's.
+    /// Runs the read, unless a signed-in user who is not an admin reads a business that is not the user's.
     /// A service that passed ServiceAuthorize has no user and reads every business.
     /// </summary>
-    private Task<ActionResult> AuthorizeReadAsync(Guid? businessId, ActionResult result)
+    private Task<ActionResult> AuthorizeReadAsync(Guid? businessId, Func<Task<ActionResult>> read)
     {
         if (HttpContext.Items["User"] is null)
-            return Task.FromResult(result);
-        return PerformAsync((businessIds, isAdmin) => Task.FromResult(isAdmin || businessId is { } id && businessIds.Contains(id) ? result
-            : throw new BadHttpRequestException("You are not authorized to read events of this business.", StatusCodes.Status403Forbidden)));
+            return read();
+        return PerformAsync((businessIds, isAdmin) => isAdmin || businessId is { } id && businessIds.Contains(id) ? read()
+            : throw new BadHttpRequestException("You are not authorized to read events of this business.", StatusCodes.Status403Forbidden));
     }
 
     protected virtual async Task<ActionResult> PerformAsync<TRequest>(TRequest request, string eventType, Guid? streamId, Func<IRawEvent, Task<ActionResult>> task)
